@@ -1,0 +1,44 @@
+/*
+ * Turns a T into XML and back with XmlSerializer, through a file path or through a stream the
+ * caller has already opened.
+ */
+using System.IO;
+using System.Xml.Serialization;
+
+
+namespace Quaravel.Tools {
+	public class XmlIO<T> {
+		public static T load(string strFile) {
+			XmlSerializer xs = new XmlSerializer(typeof(T));
+			StreamReader sout = new StreamReader(strFile);
+			object output = xs.Deserialize(sout);
+			sout.Close();
+			return (T)output;
+		}
+		
+		public static void save(string strFile, T objData) {
+			XmlSerializer xs = new XmlSerializer(typeof(T));
+			// This constructor creates the file or replaces its existing contents.
+			StreamWriter sinp = new StreamWriter(strFile);
+			xs.Serialize(sinp, objData);
+			sinp.Close();
+		}
+		
+		/// <summary>
+		/// Nothing here closes the stream, so closing it is left to the caller.
+		/// </summary>
+		public static T load(Stream st) {
+			XmlSerializer xs = new XmlSerializer(typeof(T));
+			StreamReader sout = new StreamReader(st);
+			object output = xs.Deserialize(sout);
+			
+			return (T)output;
+		}
+		
+		public static void save(Stream st, T objData) {
+			XmlSerializer xs = new XmlSerializer(typeof(T));
+			StreamWriter sinp = new StreamWriter(st);
+			xs.Serialize(sinp, objData);
+		}
+	}
+}
