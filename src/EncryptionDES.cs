@@ -48,6 +48,11 @@ namespace Quaravel.Tools
             Rfc2898DeriveBytes derive = new Rfc2898DeriveBytes(key, salt);
             crypt.Key = derive.GetBytes(16);
             crypt.IV = derive.GetBytes(8);
+            this.key = key;
+
+            //Transforms made with the old key are made anew
+            transform_encrypt = null;
+            transform_decrypt = null;
         }
 
         /// <summary>
@@ -114,8 +119,9 @@ namespace Quaravel.Tools
             //Create a crypto read stream
             CryptoStream stream = new CryptoStream(mem, transform_decrypt, CryptoStreamMode.Read);
 
-            //Retrieve the decrypted data
-            stream.Read(ret, 0, data.Length);
+            //Retrieve the decrypted data up to the end of the stream
+            int count = stream.ReadAtLeast(ret, ret.Length, false);
+            Array.Resize(ref ret, count);
 
             //Release resources
             stream.Close();
