@@ -48,8 +48,8 @@ namespace Quaravel.Tools
                 if (!verifyIPAddress(parts[0], out ipaddress)) return false;
                 if (!Int32.TryParse(parts[1], out mask)) return false;
 
-                //Verify subnet range
-                if (mask > 32 || mask < 0) return false;
+                //Verify subnet range: 32 bits for IPv4, 128 for IPv6
+                if (mask > ipaddress.GetAddressBytes().Length * 8 || mask < 0) return false;
 
                 return true;
             }

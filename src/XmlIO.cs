@@ -11,8 +11,9 @@ namespace Quaravel.Tools {
 		public static T load(string strFile) {
 			XmlSerializer xs = new XmlSerializer(typeof(T));
 			StreamReader sout = new StreamReader(strFile);
-			object output = xs.Deserialize(sout);
-			sout.Close();
+			object output;
+			try { output = xs.Deserialize(sout); }
+			finally { sout.Close(); }
 			return (T)output;
 		}
 		
@@ -20,8 +21,8 @@ namespace Quaravel.Tools {
 			XmlSerializer xs = new XmlSerializer(typeof(T));
 			// This constructor creates the file or replaces its existing contents.
 			StreamWriter sinp = new StreamWriter(strFile);
-			xs.Serialize(sinp, objData);
-			sinp.Close();
+			try { xs.Serialize(sinp, objData); }
+			finally { sinp.Close(); }
 		}
 		
 		/// <summary>
