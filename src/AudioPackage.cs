@@ -63,7 +63,7 @@ namespace Quaravel.Tools
         /// <param name="destcount">Amount of destinations</param>
         public void allocate(int audiolen, int destcount)
         {
-            length = audiolen + 14 + destcount * 5;
+            length = audiolen + (int)Offset.AUDIO_DEST + destcount * 5;
             data = new byte[length];
             setAudioDestCount(destcount);
         }
@@ -172,7 +172,7 @@ namespace Quaravel.Tools
         /// <returns>Destinations</returns>
         public int getAudioDestCount()
         {
-            int count = (int)data[(int)Offset.AUDIO_DEST_COUNT];
+            int count = data[(int)Offset.AUDIO_DEST_COUNT];
             int available = (data.Length - (int)Offset.AUDIO_DEST) / 5;
             return Math.Min(count, Math.Max(available, 0));
         }
@@ -249,7 +249,7 @@ namespace Quaravel.Tools
         /// </summary>
         public int getAudioQuality()
         {
-            return (int)data[(int)Offset.AUDIO_QUALITY];
+            return data[(int)Offset.AUDIO_QUALITY];
         }
 
         /// <summary>

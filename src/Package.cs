@@ -120,8 +120,7 @@ namespace Quaravel.Tools
         /// <returns>Data Offset Position</returns>
         public int setFrame(byte[] data, int len)
         {
-            int offset = setFrame(data, len,0);
-            return offset;
+            return setFrame(data, len,0);
         }
 
         /// <summary>
