@@ -10,19 +10,19 @@ namespace Quaravel.Tools {
 	public class XmlIO<T> {
 		public static T load(string strFile) {
 			XmlSerializer xs = new XmlSerializer(typeof(T));
-			StreamReader sout = new StreamReader(strFile);
+			StreamReader reader = new StreamReader(strFile);
 			object output;
-			try { output = xs.Deserialize(sout); }
-			finally { sout.Close(); }
+			try { output = xs.Deserialize(reader); }
+			finally { reader.Close(); }
 			return (T)output;
 		}
 		
 		public static void save(string strFile, T objData) {
 			XmlSerializer xs = new XmlSerializer(typeof(T));
 			// This constructor creates the file or replaces its existing contents.
-			StreamWriter sinp = new StreamWriter(strFile);
-			try { xs.Serialize(sinp, objData); }
-			finally { sinp.Close(); }
+			StreamWriter writer = new StreamWriter(strFile);
+			try { xs.Serialize(writer, objData); }
+			finally { writer.Close(); }
 		}
 		
 		/// <summary>
@@ -30,16 +30,16 @@ namespace Quaravel.Tools {
 		/// </summary>
 		public static T load(Stream st) {
 			XmlSerializer xs = new XmlSerializer(typeof(T));
-			StreamReader sout = new StreamReader(st);
-			object output = xs.Deserialize(sout);
+			StreamReader reader = new StreamReader(st);
+			object output = xs.Deserialize(reader);
 			
 			return (T)output;
 		}
 		
 		public static void save(Stream st, T objData) {
 			XmlSerializer xs = new XmlSerializer(typeof(T));
-			StreamWriter sinp = new StreamWriter(st);
-			xs.Serialize(sinp, objData);
+			StreamWriter writer = new StreamWriter(st);
+			xs.Serialize(writer, objData);
 		}
 	}
 }
